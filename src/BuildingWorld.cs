@@ -252,8 +252,8 @@ public class BuildingWorld : MonoBehaviour
         discoverymap.SetPixels32(pixels);
         discoverymap.Apply();
 
-        VillageGenerator vg = new VillageGenerator();
-        vg.generate();
+        OverworldGenerator vg = new OverworldGenerator(ground.width, ground.height);
+        vg.generate(12, 3, 3, 3);
 
         for (int i = 0; i < vg.boxes.Count; i++)
         {

@@ -805,7 +805,7 @@ public class WorldCursor : MonoBehaviour
         if(selectedBuilding != null 
             && selectedBuilding.type == Building.Type.tent
             && selectedBuilding.recruitable 
-            && selectedBuilding.discovery != Building.DiscoveryProgress.notdiscovered) // only recruit tents
+            && selectedBuilding.discovery != Building.DiscoveryProgress.undiscovered) // only recruit tents
         {
             selectedBuilding.recruitable = false;
 

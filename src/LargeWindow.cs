@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a window that the close button closes.
+/// </summary>
+public class LargeWindow : MonoBehaviour {
+}

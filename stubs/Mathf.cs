@@ -1,0 +1,69 @@
+// Stand-in for Unity's Mathf and Random, used so the game builds and runs without the engine.
+using System;
+
+namespace UnityEngine
+{
+    public static class Mathf
+    {
+        public const float PI = (float)Math.PI;
+
+        // Halves round to the even neighbour, as in Unity.
+        public static float Round(float f) { return (float)Math.Round(f); }
+        public static int RoundToInt(float f) { return (int)Math.Round(f); }
+        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+
+        public static float Min(float a, float b) { return a < b ? a : b; }
+        public static int Min(int a, int b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
+        public static int Max(int a, int b) { return a > b ? a : b; }
+
+        public static float Clamp(float value, float min, float max)
+        {
+            return value < min ? min : value > max ? max : value;
+        }
+
+        public static int Clamp(int value, int min, int max)
+        {
+            return value < min ? min : value > max ? max : value;
+        }
+
+        public static float Clamp01(float value)
+        {
+            return value < 0 ? 0 : value > 1 ? 1 : value;
+        }
+
+        public static float Abs(float f) { return Math.Abs(f); }
+        public static int Abs(int i) { return Math.Abs(i); }
+        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+        public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Cos(float f) { return (float)Math.Cos(f); }
+    }
+
+    public static class Random
+    {
+        static System.Random generator = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            generator = new System.Random(seed);
+        }
+
+        // max excluded; min when the range is empty.
+        public static int Range(int min, int max)
+        {
+            if (min < max)
+                return generator.Next(min, max);
+            if (min == max)
+                return min;
+            return generator.Next(max + 1, min + 1);
+        }
+
+        // Both ends included.
+        public static float Range(float min, float max)
+        {
+            double t = generator.Next() / (double)(int.MaxValue - 1);
+            return (float)(min + (max - min) * t);
+        }
+    }
+}
