@@ -9,6 +9,7 @@ namespace UnityEngine
     public static class Host
     {
         internal static readonly List<Object> pendingDestroys = new List<Object>();
+        internal static bool inFrame;
 
         static readonly Dictionary<Type, MethodInfo> startMethods = new Dictionary<Type, MethodInfo>();
         static readonly Dictionary<Type, MethodInfo> updateMethods = new Dictionary<Type, MethodInfo>();
@@ -25,6 +26,7 @@ namespace UnityEngine
             Input.keyDown = keyDown;
             long frameStart = Registry.NextIndex;
             List<Exception> errors = new List<Exception>();
+            inFrame = true;
             try
             {
                 foreach (MonoBehaviour b in Behaviours(frameStart))
@@ -43,6 +45,7 @@ namespace UnityEngine
             }
             finally
             {
+                inFrame = false;
                 List<Object> destroys = new List<Object>(pendingDestroys);
                 pendingDestroys.Clear();
                 foreach (Object o in destroys)

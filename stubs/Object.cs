@@ -81,11 +81,16 @@ namespace UnityEngine
             return (T)Clone(original, true, position, rotation);
         }
 
-        // Takes effect at the end of the current frame (or of the next one, outside a frame).
+        // Takes effect at the end of the current frame; outside a frame (the host's own calls, such
+        // as the menu's), at once.
         public static void Destroy(Object obj)
         {
-            if (!IsNull(obj))
+            if (IsNull(obj))
+                return;
+            if (Host.inFrame)
                 Host.pendingDestroys.Add(obj);
+            else
+                DestroyNow(obj);
         }
 
         public static void DestroyImmediate(Object obj)
