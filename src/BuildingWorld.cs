@@ -809,9 +809,9 @@ public class BuildingWorld : MonoBehaviour
     /// </summary>
     public void FillAreaWithSnowpaths(Building b)
     {
-        // Tests whether the yaw is within 1 degree of a multiple of 90. If so, the footprint is
-        // walked along x by width and along z by height.
-        if (Mathf.Abs(b.transform.rotation.eulerAngles.y % 90) < 1)
+        // Tests whether the yaw is within 1 degree of 0 or 180. If so, the footprint is walked
+        // along x by width and along z by height; a quarter turn trades the axes.
+        if (Mathf.Abs(b.transform.rotation.eulerAngles.y % 180) < 1)
         {
             for (int xoffset = 0; xoffset < b.width; xoffset++)
                 for (int yoffset = 0; yoffset < b.height; yoffset++)

@@ -54,9 +54,10 @@ public class QuestLog : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Quests are appended, not replaced, so the list is expected to be empty before loading.
+	/// Replaces the quest list with the saved quests.
 	/// </summary>
 	public void Load(System.IO.BinaryReader r) {
+		quests.Clear();
 		phase = r.ReadInt32();
 		int count = r.ReadInt32();
 		for(int i=0; i<count; i++) {
@@ -404,7 +405,7 @@ public class QuestLog : MonoBehaviour {
 		if(quests.Count == 0) {
 			return;
 		}
-		if(quests[0].id == 3 && b.type == Building.Type.tent) {
+		if(quests[0].id == 3 && b.type == Building.Type.premadehouse) {
 			quests.RemoveAt(0);
 		}
 	}

@@ -33,9 +33,9 @@ public class ResourceWindow : MonoBehaviour {
 		int spaceCount = stats.tents*7 + stats.woodenhouses*5 + stats.discoveredHouses*5 + stats.stonehouses*3;
 		int space = spaceCount;
 		// When stored logs cannot cover the daily cost, warm space shrinks in proportion to logs
-		// cut per day over cost.
+		// held over cost.
 		if(stats.logs < cost && cost > 0) {
-			space = (space*logs)/cost;
+			space = (space*stats.logs)/cost;
 		}
 		int workforce = stats.children+stats.women+stats.men+stats.seniors;
 		int freezing = Mathf.Max(0, workforce-space);

@@ -17,8 +17,6 @@ public class Slider : MonoBehaviour {
 
 	public void setValue(float val) {
 		value = Mathf.Clamp01(val);
-		// Uses the unclamped val, so the marker can sit outside the track while value stays in 0
-		// to 1.
-		marker.localPosition = new Vector3(val/2f-0.25f,0f,0f);
+		marker.localPosition = new Vector3(value/2f-0.25f,0f,0f);
 	}
 }

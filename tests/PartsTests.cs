@@ -136,6 +136,20 @@ public class PartsTests
     }
 
     [Fact]
+    public void SliderKeepsItsMarkerOnTheTrack()
+    {
+        Host.Clear();
+        Slider slider = Add<Slider>(out GameObject go);
+        slider.marker = Child(go);
+        slider.setValue(2f);
+        Assert.Equal(1f, slider.value);
+        Assert.Equal(0.25f, slider.marker.localPosition.x);
+        slider.setMarker(new Vector3(0.05f, 7, 0));
+        Assert.InRange(slider.value, 0.59f, 0.61f);
+        Assert.Equal(0f, slider.marker.localPosition.y);
+    }
+
+    [Fact]
     public void BillboardTurnsAwayFromTheCamera()
     {
         Host.Clear();
