@@ -19,8 +19,13 @@ public static class Play
         return output.ToString();
     }
 
+    /// <summary>
+    /// A new game on the seed-1 village, with no shake left over from an earlier game's refused
+    /// click (the shake is static, as in Unity).
+    /// </summary>
     public static void NewGame(int difficulty = 0)
     {
+        CameraMovement.ShakeScreen(0);
         Program.Start();
         Random.InitState(1);
         Do("newgame " + difficulty);
