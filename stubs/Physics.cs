@@ -34,13 +34,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; internal set; }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
     }
 
     public struct Ray
@@ -149,7 +143,6 @@ namespace UnityEngine
             if (nearest == null)
                 return false;
             hitInfo.collider = nearest;
-            hitInfo.distance = (float)nearestDistance;
             hitInfo.point = new Vector3((float)(o[0] + dir[0] * nearestDistance), (float)(o[1] + dir[1] * nearestDistance),
                 (float)(o[2] + dir[2] * nearestDistance));
             return true;

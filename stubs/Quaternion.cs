@@ -37,11 +37,6 @@ namespace UnityEngine
                 cy * cx * cz + sy * sx * sz);
         }
 
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
         // Turns the z axis to forward and the y axis as close to upwards as it can go.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {

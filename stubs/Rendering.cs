@@ -77,12 +77,6 @@ namespace UnityEngine
         {
             textures[name] = texture;
         }
-
-        public Texture GetTexture(string name)
-        {
-            Texture texture;
-            return textures.TryGetValue(name, out texture) ? texture : null;
-        }
     }
 
     public class Mesh : Object

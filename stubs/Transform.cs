@@ -18,7 +18,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         // The product of the scales up the hierarchy (rotation is not taken into account).
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return (object)parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale); }
         }
@@ -46,44 +46,13 @@ namespace UnityEngine
             set { localRotation = (object)parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
         public Transform parent
         {
             get { return parent_; }
-            set { SetParent(value, true); }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
+        // The world position, rotation and scale are kept.
         public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
-
-        // With worldPositionStays the world position, rotation and scale are kept.
-        public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(parent, parent_))
                 return;
@@ -98,12 +67,9 @@ namespace UnityEngine
             parent_ = parent;
             if ((object)parent != null)
                 parent.children.Add(this);
-            if (worldPositionStays)
-            {
-                position = worldPosition;
-                rotation = worldRotation;
-                localScale = (object)parent == null ? worldScale : Divide(worldScale, parent.lossyScale);
-            }
+            position = worldPosition;
+            rotation = worldRotation;
+            localScale = (object)parent == null ? worldScale : Divide(worldScale, parent.lossyScale);
         }
 
         static Vector3 Divide(Vector3 v, Vector3 scale)
