@@ -41,14 +41,10 @@ namespace UnityEngine
             generator = new System.Random(seed);
         }
 
-        // max excluded; min when the range is empty.
+        // max excluded.
         public static int Range(int min, int max)
         {
-            if (min < max)
-                return generator.Next(min, max);
-            if (min == max)
-                return min;
-            return generator.Next(max + 1, min + 1);
+            return generator.Next(min, max);
         }
 
         // Both ends included.

@@ -158,22 +158,13 @@ namespace UnityEngine
                 MarkDestroyed(child.gameObject_);
         }
 
-        // Copies a GameObject hierarchy (or the hierarchy of a component's GameObject) with every
-        // component and field; references into the original are pointed at their copies.
+        // Copies a GameObject hierarchy (the game instantiates prefabs only) with every component
+        // and field; references into the original are pointed at their copies.
         static Object Clone(Object original, bool placed, Vector3 position, Quaternion rotation)
         {
             if (IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject;
-            if (original is Component component)
-                source = component.gameObject_;
-            if (source == null)
-            {
-                Object asset = (Object)original.MemberwiseClone();
-                asset.creationIndex = -1;
-                asset.name = original.name + "(Clone)";
-                return asset;
-            }
+            GameObject source = (GameObject)original;
 
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CloneHierarchy(source, null, map);
