@@ -384,7 +384,7 @@ public class QuestLog : MonoBehaviour {
 				}
 				break;
 			case 16:
-				if(b.type == Building.Type.resourcedepot) {
+				if(b.type == Building.Type.depot) {
 					quests.RemoveAt(0);
 				}
 				break;

@@ -32,8 +32,9 @@ public class Sliderbar : MonoBehaviour {
 	}
 
 	public void SetValue(float val) {
-		// Only restarts the animation when the clamped target actually changes.
+		// Only restarts the animation when the clamped target actually changes, from the value shown.
 		if(goal != Mathf.Clamp01(val)) {
+			pos = goal-(goal-pos)*timer;
 			goal = Mathf.Clamp01(val);
 			timer = 1f;
 		}

@@ -112,6 +112,13 @@ public class PartsTests
         Run(0.6f);
         Assert.Equal(0.5f, bar.bar.transform.localScale.x);
         Assert.Equal(0f, bar.delta.transform.localScale.x);
+        // A new value during the animation starts from the width shown, 1.25, not from 0.5.
+        bar.SetValue(1f);
+        Run(0.5f);
+        bar.SetValue(0.5f);
+        Run(0.05f);
+        Assert.Equal(1f, bar.bar.transform.localScale.x);
+        Assert.InRange(bar.delta.transform.localScale.x, 0.15f, 0.3f);
         bar.SetValue(-3f);
         Run(1.1f);
         Assert.Equal(0f, bar.bar.transform.localScale.x);
