@@ -47,8 +47,8 @@ public class BuildingWorld : MonoBehaviour
                     w.Write(2);
             }
         // Each building's position and yaw are rounded to whole numbers, so they must already be
-        // snapped to the grid to survive a round trip.
-        Building[] buildings = FindObjectsOfType<Building>();
+        // snapped to the grid to survive a round trip. The blueprint held at the cursor is left out.
+        Building[] buildings = System.Array.FindAll(FindObjectsOfType<Building>(), b => b.gameObject != cursor.blueprintInstance);
         w.Write(buildings.Length);
         foreach (Building building in buildings)
         {

@@ -65,7 +65,8 @@ public class GameTests
         string saved = Snapshot();
         Assert.Contains("path (-1.0, 0.0, -5.0) discoveredstrongly False 0", saved);
         Assert.Contains("1 0 gather enough people for 5 workforce 1 (1, 1, 1, 1, 1, 1, 7, 8, 0, 1)", saved);
-        Play.Do("save game-tests", "click 42 30", "click 36 26", "click 1 -2", "rightclick 0 0", "wait 0.2");
+        // The snow path held at the cursor while saving is no building and doesn't come back.
+        Play.Do("click 36 26", "move 3 3", "save game-tests", "rightclick 3 3", "click 42 30", "click 36 26", "click 1 -2", "rightclick 0 0", "wait 0.2");
         Assert.NotEqual(saved, Snapshot());
         Assert.Contains("SavingText: game-tests | has been saved.", Play.Do("screen"));
         Play.Do("load game-tests", "wait 0.2");
