@@ -252,12 +252,12 @@ public class BuildingWorld : MonoBehaviour
         discoverymap.SetPixels32(pixels);
         discoverymap.Apply();
 
-        OverworldGenerator vg = new OverworldGenerator(ground.width, ground.height);
-        vg.generate(12, 3, 3, 3);
+        OverworldGenerator generator = new OverworldGenerator(ground.width, ground.height);
+        generator.generate(12, 3, 3, 3);
 
-        for (int i = 0; i < vg.boxes.Count; i++)
+        for (int i = 0; i < generator.boxes.Count; i++)
         {
-            Box b = vg.boxes[i];
+            Box b = generator.boxes[i];
             // Box coordinates start at the ground corner, so they are shifted by half the ground
             // size into centred world space.
             Vector3 pos = new Vector3(b.x - b.width / 2 - ground.width / 2, 0, b.y - b.height / 2 - ground.height / 2);
@@ -451,18 +451,18 @@ public class BuildingWorld : MonoBehaviour
     public List<Building> buildprocesses = new List<Building>();
 
     /// <summary>
-    /// Places a copy of Building at the blueprint's pose if it doesn't overlap, queues it for
+    /// Places a copy of prefab at the blueprint's pose if it doesn't overlap, queues it for
     /// construction and flattens its footprint. Returns null when blocked.
     /// </summary>
-    public Building Build(GameObject Building, GameObject blueprint,  bool rotated)
+    public Building Build(GameObject prefab, GameObject blueprint,  bool rotated)
     {
         Building addedbuilding= null;
-        Building building = Building.GetComponent<Building>();
+        Building building = prefab.GetComponent<Building>();
         int x = Mathf.RoundToInt(blueprint.transform.position.x), 
             y = Mathf.RoundToInt(blueprint.transform.position.z);
         if (!Overlap(blueprint.GetComponent<Building>(),0,0))
         {
-            addedbuilding = Instantiate(Building).GetComponent<Building>();
+            addedbuilding = Instantiate(prefab).GetComponent<Building>();
             addedbuilding.transform.position = blueprint.transform.position;
             addedbuilding.transform.rotation = blueprint.transform.rotation;
             // The collider drops to y = 0 before RemoveBuildingsUnderneath and DiscoverNeighbours
@@ -473,13 +473,13 @@ public class BuildingWorld : MonoBehaviour
 
             // Snowpaths reveal only weakly and count toward stats.snow. Every other building
             // reveals strongly.
-            if(addedbuilding.type == global::Building.Type.snowpath)
+            if(addedbuilding.type == Building.Type.snowpath)
             {
-                addedbuilding.discovery = global::Building.DiscoveryProgress.discoveredweakly;
+                addedbuilding.discovery = Building.DiscoveryProgress.discoveredweakly;
                 setDiscoverymap(addedbuilding, 1);
                 stats.snow++;
             }else { 
-                addedbuilding.discovery = global::Building.DiscoveryProgress.discoveredstrongly;
+                addedbuilding.discovery = Building.DiscoveryProgress.discoveredstrongly;
                 setDiscoverymap(addedbuilding, 2);
             }
             addedbuilding.SetBuilding();
@@ -537,14 +537,14 @@ public class BuildingWorld : MonoBehaviour
                     // 5 / 10 = 3. The achievement is granted when that number covers everyone.
                     int logsneeded = (stats.tents * 3 + stats.woodenhouses * 2 + stats.stonehouses) * (stats.coldness + 1);
                     logsneeded += stats.boilers * 3 + stats.cookinghouses * 4;
-                    int builtStoneHouses = stats.stonehouses * 3;
+                    int warmPlaces = stats.stonehouses * 3;
                     // The logsneeded > 0 check keeps the division from ever dividing by zero.
                     if (stats.logs < logsneeded && logsneeded > 0)
-                        builtStoneHouses = (builtStoneHouses * stats.logs) / logsneeded;
+                        warmPlaces = (warmPlaces * stats.logs) / logsneeded;
                     int peoplecount = stats.children + stats.women + stats.men + stats.seniors;
                     // Steam calls run only once SteamManager has initialised, and stats are stored
                     // only when setting the achievement succeeds.
-                    if (builtStoneHouses >= peoplecount && SteamManager.initialized)
+                    if (warmPlaces >= peoplecount && SteamManager.initialized)
                     {
                         if (SteamUserStats.SetAchievement("ach_economical"))
                             SteamUserStats.StoreStats();
@@ -620,11 +620,11 @@ public class BuildingWorld : MonoBehaviour
         // Two boxes are used: one reaches 0.2 past the edges along x but stays 0.1 inside along z,
         // and the other does the reverse. Only neighbours sharing an edge are found, never ones
         // touching only at a corner.
-        Vector3 e = new Vector3(hsize.x + 0.2f, 1, hsize.z - 0.1f);
-        Vector3 y = new Vector3(hsize.x - 0.1f, 1, hsize.z + 0.2f);
+        Vector3 reachX = new Vector3(hsize.x + 0.2f, 1, hsize.z - 0.1f);
+        Vector3 reachZ = new Vector3(hsize.x - 0.1f, 1, hsize.z + 0.2f);
         Vector3 p = new Vector3(b.transform.position.x, 0, b.transform.position.z);
-        Collider[] neighbours1 = Physics.OverlapBox(p,e, b.buildingcollider.transform.rotation, buildingsmask);
-        Collider[] neighbours2 = Physics.OverlapBox(p,y, b.buildingcollider.transform.rotation, buildingsmask);
+        Collider[] neighbours1 = Physics.OverlapBox(p,reachX, b.buildingcollider.transform.rotation, buildingsmask);
+        Collider[] neighbours2 = Physics.OverlapBox(p,reachZ, b.buildingcollider.transform.rotation, buildingsmask);
         foreach (Collider c in neighbours1)
         {
             if (c.transform.parent != null)
@@ -690,11 +690,11 @@ public class BuildingWorld : MonoBehaviour
     public bool DiscoverNeighbours(Building b)
     {
         Vector3 hsize = b.buildingcollider.GetComponent<BoxCollider>().size / 2;
-        Vector3 e = new Vector3(hsize.x + 0.2f, 1, hsize.z - 0.1f);
-        Vector3 y = new Vector3(hsize.x - 0.1f, 1, hsize.z + 0.2f);
+        Vector3 reachX = new Vector3(hsize.x + 0.2f, 1, hsize.z - 0.1f);
+        Vector3 reachZ = new Vector3(hsize.x - 0.1f, 1, hsize.z + 0.2f);
         Vector3 p = new Vector3(b.transform.position.x, 0, b.transform.position.z);
-        Collider[] neighbours1 = Physics.OverlapBox(p, e, b.buildingcollider.transform.rotation, buildingsmask);
-        Collider[] neighbours2 = Physics.OverlapBox(p, y, b.buildingcollider.transform.rotation, buildingsmask);
+        Collider[] neighbours1 = Physics.OverlapBox(p, reachX, b.buildingcollider.transform.rotation, buildingsmask);
+        Collider[] neighbours2 = Physics.OverlapBox(p, reachZ, b.buildingcollider.transform.rotation, buildingsmask);
         foreach (Collider c in neighbours1)
         {
             if (c.transform.parent != null)

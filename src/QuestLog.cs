@@ -10,9 +10,9 @@ public class QuestLog : MonoBehaviour {
 	private class Quest {
 		public int id;
 		public string label;
-		public Quest(int id, string message) {
+		public Quest(int id, string label) {
 			this.id = id;
-			this.label = message;
+			this.label = label;
 		}
 	}
 

@@ -676,7 +676,7 @@ public class WorldCursor : MonoBehaviour
             Destroy(blueprintInstance);
 
         // create new blueprint
-        blueprintInstance = Instantiate(go) as GameObject;
+        blueprintInstance = Instantiate(go);
         Building building = blueprintInstance.GetComponent<Building>();
         building.buildingcollider.SetActive(false); // disable the collider so we don't collide with it
 
