@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The menu's jobs: a new game, save and load, and the way back from a game over.
+/// What the menu does: a new game, save and load, and the way back from a game over.
 /// </summary>
 public class GameTests
 {

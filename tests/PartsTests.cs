@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The first commit's parts that need no scene: the village generator and the display components
-/// that no game code drives yet.
+/// The parts that need no scene: the village generator and the display components that no
+/// game code drives.
 /// </summary>
 public class PartsTests
 {

@@ -2,9 +2,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Slips of the first commit that gave wrong results, each played as the player meets it.
+/// Faults that once gave wrong results, each played as the player meets it.
 /// </summary>
-public class MendTests
+public class RegressionTests
 {
     [Fact]
     public void DeconstructingAVillageHouseCompletesItsQuest()
@@ -26,9 +26,9 @@ public class MendTests
     public void LoadingReplacesTheQuestsOfTheGameInPlay()
     {
         Play.NewGame();
-        Play.Do("save mend-quests", "click 36 26", "click -2 -5", "wait 0.2");
+        Play.Do("save quest-log", "click 36 26", "click -2 -5", "wait 0.2");
         Assert.Equal("fastforward one hour", Play.Find<QuestLog>().Description.text);
-        Play.Do("load mend-quests", "wait 0.2");
+        Play.Do("load quest-log", "wait 0.2");
         Assert.Equal("build a path at the graveyard in the center", Play.Find<QuestLog>().Description.text);
     }
 

@@ -4,10 +4,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's jobs in a game, each played through the example's commands on the seed-1 village:
+/// What the player does in a game, each played through the example's commands on the seed-1 village:
 /// graveyard at (-2, -2) covering -4..0, houses at (-2, -7), (7, -3), (-7, -1), (2, 7)...
 /// </summary>
-public class JobTests
+public class PlayerTests
 {
     static WorldCursor Cursor => Play.Find<WorldCursor>();
     static Statistics Stats => Play.Find<Statistics>();
